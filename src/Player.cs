@@ -236,7 +236,7 @@ namespace CapstoneProjectCSharp
         public void ZoomCameraIn()
         {
 
-            Vector3Df direction = (_Camera.Position - _Camera.Target) * 0.1f;
+            Vector3Df direction = (_Camera.Target - _Camera.Position) * 0.1f;
 
             Console.WriteLine("Zoom In!");
 
@@ -247,7 +247,7 @@ namespace CapstoneProjectCSharp
         public void ZoomCameraOut()
         {
 
-            Vector3Df direction = (_Camera.Position - _Camera.Target) * 0.1f;
+            Vector3Df direction = (_Camera.Target - _Camera.Position) * 0.1f;
 
             Console.WriteLine("Zoom Out!");
 

@@ -10,6 +10,7 @@ using IrrlichtLime.Video;
 using IrrlichtLime.Scene;
 using IrrlichtLime.GUI;
 using System.Collections.Generic;
+using L08.WPFWindow;
 
 namespace CapstoneProjectCSharp
 {

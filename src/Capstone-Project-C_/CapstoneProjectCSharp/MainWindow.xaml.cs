@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
+using CapstoneProjectCSharp;
 
 namespace L08.WPFWindow
 {
