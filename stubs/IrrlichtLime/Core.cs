@@ -1,5 +1,7 @@
 // Stand-in for the IrrlichtLime engine: the core math types that the game calls, computed for real.
 using System;
+using System.Linq;
+using System.Collections.Generic;
 
 namespace IrrlichtLime.Core
 {
@@ -118,6 +120,17 @@ namespace IrrlichtLime.Core
         {
             MinEdge = min;
             MaxEdge = max;
+        }
+
+        // The smallest box around the points; with none, an empty box at the origin.
+        internal static AABBox Around(List<Vector3Df> points)
+        {
+            if (points.Count == 0)
+                return new AABBox(new Vector3Df(0, 0, 0), new Vector3Df(0, 0, 0));
+
+            return new AABBox(
+                new Vector3Df(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                new Vector3Df(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z)));
         }
     }
 

@@ -79,18 +79,15 @@ namespace IrrlichtLime.Scene
         {
             get
             {
-                Vector3Df min = null;
-                Vector3Df max = null;
+                List<Vector3Df> corners = new List<Vector3Df>();
                 for (Int32 corner = 0; corner < 8; corner++)
                 {
-                    Vector3Df c = Transform(new Vector3Df(
+                    corners.Add(Transform(new Vector3Df(
                         (corner & 1) == 0 ? _Box.MinEdge.X : _Box.MaxEdge.X,
                         (corner & 2) == 0 ? _Box.MinEdge.Y : _Box.MaxEdge.Y,
-                        (corner & 4) == 0 ? _Box.MinEdge.Z : _Box.MaxEdge.Z));
-                    min = min == null ? c : new Vector3Df(Math.Min(min.X, c.X), Math.Min(min.Y, c.Y), Math.Min(min.Z, c.Z));
-                    max = max == null ? c : new Vector3Df(Math.Max(max.X, c.X), Math.Max(max.Y, c.Y), Math.Max(max.Z, c.Z));
+                        (corner & 4) == 0 ? _Box.MinEdge.Z : _Box.MaxEdge.Z)));
                 }
-                return new AABBox(min, max);
+                return AABBox.Around(corners);
             }
         }
 
@@ -98,7 +95,7 @@ namespace IrrlichtLime.Scene
         {
             Parent = parent;
             ID = id;
-            _Box = mesh != null ? mesh.BoundingBox : new AABBox(new Vector3Df(0, 0, 0), new Vector3Df(0, 0, 0));
+            _Box = mesh != null ? mesh.BoundingBox : AABBox.Around(new List<Vector3Df>());
         }
 
         // Scale, then rotate about X, Y (local +Z turned by t faces (sin t, 0, cos t)) and Z, then move; then the parent's.
@@ -280,9 +277,7 @@ namespace IrrlichtLime.Scene
             if (!File.Exists(path))
                 return null;
 
-            Vector3Df min = new Vector3Df(0, 0, 0);
-            Vector3Df max = new Vector3Df(0, 0, 0);
-            Boolean first = true;
+            List<Vector3Df> vertices = new List<Vector3Df>();
             if (path.EndsWith(".obj", StringComparison.OrdinalIgnoreCase))
             {
                 foreach (String line in File.ReadAllLines(path))
@@ -291,14 +286,11 @@ namespace IrrlichtLime.Scene
                     if (parts.Length < 4 || parts[0] != "v")
                         continue;
 
-                    Vector3Df v = new Vector3Df(Single.Parse(parts[1], CultureInfo.InvariantCulture),
-                        Single.Parse(parts[2], CultureInfo.InvariantCulture), Single.Parse(parts[3], CultureInfo.InvariantCulture));
-                    min = first ? v : new Vector3Df(Math.Min(min.X, v.X), Math.Min(min.Y, v.Y), Math.Min(min.Z, v.Z));
-                    max = first ? new Vector3Df(v) : new Vector3Df(Math.Max(max.X, v.X), Math.Max(max.Y, v.Y), Math.Max(max.Z, v.Z));
-                    first = false;
+                    vertices.Add(new Vector3Df(Single.Parse(parts[1], CultureInfo.InvariantCulture),
+                        Single.Parse(parts[2], CultureInfo.InvariantCulture), Single.Parse(parts[3], CultureInfo.InvariantCulture)));
                 }
             }
-            return new AnimatedMesh(new Mesh(new AABBox(min, max)));
+            return new AnimatedMesh(new Mesh(AABBox.Around(vertices)));
         }
 
         private T Add<T>(T node) where T : SceneNode
