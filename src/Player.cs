@@ -389,14 +389,14 @@ namespace CapstoneProjectCSharp
                 y = (_Driver.ScreenSize.Height / 2) - 100;
 
                 TimeSpan span = _TimeStarted.Subtract(DateTime.Now);
-                if (_TimeCompleted == TimeSpan.Zero)
+                if (_TimeCompleted == TimeSpan.Zero && !_OutOfTime)
                     _TimeCompleted = span;
 
                 string time = ((int)(_TimeCompleted.TotalSeconds / 60)).ToString() + ":" + ((int)(_TimeCompleted.TotalSeconds % 60)).ToString().PadLeft(2, '0');
 
                 double score = 30 * _TimeCompleted.TotalSeconds * _ObjectsTaken;
 
-                string final = "You have successfully escaped from the museum\r\n" +
+                string final = (_OutOfTime ? "You have run out of time in the museum\r\n" : "You have successfully escaped from the museum\r\n") +
                     "You looted: " + _ObjectsTaken.ToString() + " Objects\r\n" +
                     "With: " + time + " time remaining\r\n" +
                     "Total Score: " + score.ToString("F0");

@@ -32,7 +32,7 @@ namespace CapstoneProjectCSharp
 
         public static bool IsLeftMouseClicked()
         {
-            return ((GetKeyState(Keys.LButton) & 0x100) != 0);
+            return ((GetKeyState(Keys.LButton) & 0x8000) != 0);
         }
 
         public static bool WasKeyReleased(Keys key)

@@ -55,6 +55,12 @@ namespace CapstoneProjectCSharp.Tests
             guard.AllowMovement = false;
             Walk(guard, 24);
             Assert.Equal(stopped.X, guard.SceneNode.Position.X);
+
+            Guard turning = new Guard(_Device, Game.ContentPath);
+            turning.AddWaypoint(new Vector3Df(0, 0, 0), new Vector3Df(0, 0, 0));
+            turning.AddWaypoint(new Vector3Df(24, 0, 0), new Vector3Df(0, 270, 0));
+            Walk(turning, 12);
+            AssertAt(turning, 12, 0, -45);
         }
 
         [Fact]
@@ -125,9 +131,14 @@ namespace CapstoneProjectCSharp.Tests
             Guard reader = new Guard(_Device, Game.ContentPath);
             reader.LoadWaypathXml(_Dir + "saved.xml");
             reader.SetStartWaypath();
-            AssertAt(reader, 24, 0, 270);
+            AssertAt(reader, 0, 0, 90);
             Walk(reader, 24);
-            AssertAt(reader, 12, 0, 270);
+            AssertAt(reader, 24, 0, 270);
+
+            Guard emptied = new Guard(_Device, Game.ContentPath);
+            emptied.AddWaypoint(new Vector3Df(0, 0, 0), new Vector3Df(0, 90, 0));
+            emptied.RemoveLastWaypoint();
+            emptied.Update();
 
             File.WriteAllText(_Dir + "bad.xml", "<Waypath>" + Waypoint("0", "90") + Waypoint("24", "270") + Waypoint("x", "0") + Waypoint("48", "0") + "</Waypath>");
             StringWriter output = new StringWriter();

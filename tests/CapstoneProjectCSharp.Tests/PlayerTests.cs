@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Text.RegularExpressions;
 using IrrlichtLime;
@@ -196,6 +197,15 @@ namespace CapstoneProjectCSharp.Tests
             String hud = Game.Drawn(_Device);
             Assert.Contains("Objects Taken: 0", hud);
             Assert.Matches("Time Left: (5:00|4:5[0-9])", hud);
+
+            _Player.ObjectsTaken = 2;
+            typeof(Player).GetField("_TimeStarted", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_Player, DateTime.Now.AddSeconds(-1));
+            Game.Frame(_Device, _Player);
+            Assert.True(_Player.GameOver);
+            String summary = Game.Drawn(_Device);
+            Assert.Contains("You have run out of time in the museum", summary);
+            Assert.Contains("With: 0:00 time remaining", summary);
+            Assert.Contains("Total Score: 0", summary);
         }
     }
 }

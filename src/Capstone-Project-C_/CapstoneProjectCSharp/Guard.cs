@@ -72,6 +72,7 @@ namespace CapstoneProjectCSharp
 
                 Single rotIncrement = _Waypath[_WaypathNode].Rotation.Y - _Waypath[nextWaypath].Rotation.Y;
                 if (rotIncrement > 180) rotIncrement -= 360;
+                if (rotIncrement < -180) rotIncrement += 360;
                 rotIncrement = -(rotIncrement / _AnimationSpeed);
 
                 Single newRotY = _Node.Rotation.Y + rotIncrement;
@@ -98,6 +99,7 @@ namespace CapstoneProjectCSharp
             if (_Waypath.Count > 0)
             {
                 _Waypath.RemoveAt(_Waypath.Count - 1);
+                _IsFollowingWaypath = false;
                 SetStartWaypath();
             }
         }
@@ -146,15 +148,8 @@ namespace CapstoneProjectCSharp
             {
                 writer.WriteStartDocument();
                 writer.WriteStartElement("Waypath");
-                Boolean first = true;
                 foreach( Waypoint waypoint in _Waypath )
                 {
-                    if (first) 
-                    { 
-                        first = false; 
-                        continue; 
-                    }
-
                     writer.WriteStartElement("Waypoint");
 
                     writer.WriteStartElement("Position");
