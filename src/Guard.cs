@@ -48,7 +48,7 @@ namespace CapstoneProjectCSharp
 
         public void SetStartWaypath()
         {
-            if ((_Waypath != null && _Waypath.Count > 0))
+            if (_Waypath != null && _Waypath.Count > 0)
             {
                 _Node.Rotation = _Waypath[0].Rotation;
                 _Node.Position = _Waypath[0].Position;

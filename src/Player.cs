@@ -342,7 +342,7 @@ namespace CapstoneProjectCSharp
                 {
 
                     TimeSpan dt = _TimeDoneStealing.Subtract(DateTime.Now);
-                    double width = 100 - (((double)dt.TotalMilliseconds / (StealTime * 1000)) * 100);
+                    double width = 100 - ((dt.TotalMilliseconds / (StealTime * 1000)) * 100);
 
                     x = (_Driver.ScreenSize.Width / 2) - 50;
                     y = _Driver.ScreenSize.Height - 100;

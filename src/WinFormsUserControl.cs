@@ -67,9 +67,7 @@ namespace CapstoneProjectCSharp
                 {
                     _WindowPosition = new Vector2Di((int)_ParentWindow.Left, (int)_ParentWindow.Top);
                     _ParentWindow.LocationChanged += new EventHandler(OnMoved);
-                    System.Windows.Window _Window = System.Windows.Window.GetWindow(_ParentWindow);
-                    var interopHelper = new WindowInteropHelper(_Window);
-                    this._WindowHandle = interopHelper.Handle;
+                    this._WindowHandle = new WindowInteropHelper(System.Windows.Window.GetWindow(_ParentWindow)).Handle;
                 }
             }
         }
@@ -259,7 +257,7 @@ namespace CapstoneProjectCSharp
 
             while (device.Run())
             {
-                frames = (uint)(time - lastFPSTime);
+                frames = time - lastFPSTime;
                 if (frames >= 32)
                 {
                     currentFrames = 0;
@@ -315,17 +313,15 @@ namespace CapstoneProjectCSharp
                             Vector2Di point = GetPointFromClient(System.Windows.Forms.Cursor.Position);
                             if (point.X >= 0 && point.Y >= 0 && point.X <= device.VideoDriver.ViewPort.Width && point.Y <= device.VideoDriver.ViewPort.Height)
                             {
-                                Vector2Di point2 = point;
-
                                 if (fpoint.X != -1 && fpoint.Y != -1)
                                 {
                                     Vector2Di mouseMovementDelta = new Vector2Di(
-                                        fpoint.X - point2.X,
-                                        fpoint.Y - point2.Y);
+                                        fpoint.X - point.X,
+                                        fpoint.Y - point.Y);
 
                                     _Player.OrbitCamera(mouseMovementDelta);
                                 }
-                                fpoint = point2;
+                                fpoint = point;
                             }
                             else
                                 fpoint = new Vector2Di(-1, -1);
