@@ -225,7 +225,7 @@ namespace CapstoneProjectCSharp
 
             for (int i = 0; i < guards.Count; i++)
             {
-                guards[i].LoadWaypathXml("../Content/GaurdWaypath" + (i + 1) + ".xml");
+                guards[i].LoadWaypathXml(contentPath + "GaurdWaypath" + (i + 1) + ".xml");
                 guards[i].SetStartWaypath();
             }
             
@@ -240,12 +240,12 @@ namespace CapstoneProjectCSharp
             EscapePoint escape = new EscapePoint(device, contentPath, map, "Escape Point");
 
             smgr.AddSkyBoxSceneNode(
-                "../Content/irrlicht2_up.jpg",
-                "../Content/irrlicht2_dn.jpg",
-                "../Content/irrlicht2_lf.jpg",
-                "../Content/irrlicht2_rt.jpg",
-                "../Content/irrlicht2_ft.jpg",
-                "../Content/irrlicht2_bk.jpg");
+                contentPath + "irrlicht2_up.jpg",
+                contentPath + "irrlicht2_dn.jpg",
+                contentPath + "irrlicht2_lf.jpg",
+                contentPath + "irrlicht2_rt.jpg",
+                contentPath + "irrlicht2_ft.jpg",
+                contentPath + "irrlicht2_bk.jpg");
 
             device.Timer.Start();
             uint time = device.Timer.RealTime;
