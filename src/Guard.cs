@@ -25,8 +25,8 @@ namespace CapstoneProjectCSharp
         {
             _Waypath = new List<Waypoint>();
 
-            AnimatedMesh playerMesh = _SceneMgr.GetMesh(contentPath + "ninja.b3d");
-            _Node = _SceneMgr.AddAnimatedMeshSceneNode(playerMesh);
+            AnimatedMesh guardMesh = _SceneMgr.GetMesh(contentPath + "ninja.b3d");
+            _Node = _SceneMgr.AddAnimatedMeshSceneNode(guardMesh);
             _Node.SetMaterialTexture(0, _Driver.GetTexture(contentPath + "nskinrd.jpg"));
             _Node.Position = new Vector3Df(10.0f, 0.3485f, -100);
             _Node.SetFrameLoop(0, 13);
@@ -117,12 +117,12 @@ namespace CapstoneProjectCSharp
                 {
                     if (waypathNode.ChildNodes.Count >= 2)
                     {
-                        XmlNode waypositionNode = waypathNode.ChildNodes[0];
+                        XmlNode waypointPosNode = waypathNode.ChildNodes[0];
                         XmlNode waypointRotNode = waypathNode.ChildNodes[1];
 
-                        Single posX = Single.Parse(waypositionNode.Attributes[0].Value);
-                        Single posY = Single.Parse(waypositionNode.Attributes[1].Value);
-                        Single posZ = Single.Parse(waypositionNode.Attributes[2].Value);
+                        Single posX = Single.Parse(waypointPosNode.Attributes[0].Value);
+                        Single posY = Single.Parse(waypointPosNode.Attributes[1].Value);
+                        Single posZ = Single.Parse(waypointPosNode.Attributes[2].Value);
                         Vector3Df position = new Vector3Df(posX, posY, posZ);
 
                         Single rotX = Single.Parse(waypointRotNode.Attributes[0].Value);

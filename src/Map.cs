@@ -23,8 +23,8 @@ namespace CapstoneProjectCSharp
             _Driver = device.VideoDriver;
             _SceneMgr = device.SceneManager;
 
-            AnimatedMesh dungeonMesh = _SceneMgr.GetMesh(contentPath + "Museum.obj");
-            Mesh octreeTangentMesh = _SceneMgr.MeshManipulator.CreateMeshWithTangents(dungeonMesh.GetMesh(0));
+            AnimatedMesh museumMesh = _SceneMgr.GetMesh(contentPath + "Museum.obj");
+            Mesh octreeTangentMesh = _SceneMgr.MeshManipulator.CreateMeshWithTangents(museumMesh.GetMesh(0));
 
             _Node = _SceneMgr.AddOctreeSceneNode(octreeTangentMesh, null, 0);
             _Node.ID = 0;

@@ -148,9 +148,9 @@ namespace CapstoneProjectCSharp
             //send a "OnResize" command
             lock (this.backgroundCommand)
             {
-                Dimension2Di _NewWindowSize = new Dimension2Di(this.Width, this.Height);
-                if (_NewWindowSize.Area > 0)
-                    this.backgroundCommand.SetCommand(Command.Kind.Resized, _NewWindowSize);
+                Dimension2Di newWindowSize = new Dimension2Di(this.Width, this.Height);
+                if (newWindowSize.Area > 0)
+                    this.backgroundCommand.SetCommand(Command.Kind.Resized, newWindowSize);
             }
         }
 
@@ -249,19 +249,19 @@ namespace CapstoneProjectCSharp
 
             device.Timer.Start();
             uint time = device.Timer.RealTime;
-            uint lastFPSTime = time;
-            uint frames = 0;
+            uint lastInputTime = time;
+            uint elapsedTime = 0;
             uint currentFrames = 0;
 
-            Vector2Di fpoint = new Vector2Di(-1, -1);
+            Vector2Di lastPoint = new Vector2Di(-1, -1);
 
             while (device.Run())
             {
-                frames = time - lastFPSTime;
-                if (frames >= 32)
+                elapsedTime = time - lastInputTime;
+                if (elapsedTime >= 32)
                 {
                     currentFrames = 0;
-                    lastFPSTime = time;
+                    lastInputTime = time;
                     Input.UpdateState();
                 }
                 else
@@ -313,21 +313,21 @@ namespace CapstoneProjectCSharp
                             Vector2Di point = GetPointFromClient(System.Windows.Forms.Cursor.Position);
                             if (point.X >= 0 && point.Y >= 0 && point.X <= device.VideoDriver.ViewPort.Width && point.Y <= device.VideoDriver.ViewPort.Height)
                             {
-                                if (fpoint.X != -1 && fpoint.Y != -1)
+                                if (lastPoint.X != -1 && lastPoint.Y != -1)
                                 {
                                     Vector2Di mouseMovementDelta = new Vector2Di(
-                                        fpoint.X - point.X,
-                                        fpoint.Y - point.Y);
+                                        lastPoint.X - point.X,
+                                        lastPoint.Y - point.Y);
 
                                     _Player.OrbitCamera(mouseMovementDelta);
                                 }
-                                fpoint = point;
+                                lastPoint = point;
                             }
                             else
-                                fpoint = new Vector2Di(-1, -1);
+                                lastPoint = new Vector2Di(-1, -1);
                         }
                         else
-                            fpoint = new Vector2Di(-1, -1);
+                            lastPoint = new Vector2Di(-1, -1);
 
                         if (Input.WasKeyPressed(System.Windows.Forms.Keys.RButton))
                         {
