@@ -48,7 +48,7 @@ namespace CapstoneProjectCSharp
             public Kind Type = Kind.None;
             public object Value = null;
 
-            //Added for WinFormsUserControl to pass the mouse wheel delta
+            //the mouse wheel delta, passed to the background thread
             public int MouseWheelDelta = 0;
         }
 
@@ -108,7 +108,7 @@ namespace CapstoneProjectCSharp
             //start the background thread
             this.backgroundWorker.RunWorkerAsync(this.Handle);
 
-            // Added for WinFormsUserControl and Alpha for further use
+            // Pass resizes on to the background thread
             IsNotifyResizes = true;
 
             // Take the focus
